@@ -8,7 +8,7 @@ namespace DownloadCE6R3
 {
 public partial class MainForm : Form
 {
-	const string downloadUrl = "https://download.microsoft.com/download/F/5/2/F5296720-250A-4055-991C-0CEA5DE11436/";
+	static readonly string downloadUrl = Environment.GetEnvironmentVariable("DOWNLOAD_URL") ?? "https://download.microsoft.com/download/F/5/2/F5296720-250A-4055-991C-0CEA5DE11436/";
 
 	string[] files = {
 		"Windows Embedded CE 6.0 R3.msi",
