@@ -232,7 +232,12 @@ public partial class MainForm : Form
 
     void web_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
 	{
-		if (e.Cancelled) return;
+		if (e.Cancelled)
+		{
+			File.Delete(FullPath);
+			Close();
+			return;
+		}
 		if (e.Error != null)
 		{
 			txtLog.SelectionStart = txtLog.Text.Length - 4;
@@ -255,6 +260,7 @@ public partial class MainForm : Form
 			e.Cancel = true;
 			return;
 		}
+		e.Cancel = web.IsBusy;
 		web.CancelAsync();
 	}
 }

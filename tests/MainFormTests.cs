@@ -204,7 +204,8 @@ public class MainFormTests
 		release.Reset();
 		try
 		{
-			MainForm form = FormFor(NewFolder());
+			string folder = NewFolder();
+			MainForm form = FormFor(folder);
 			List<DialogResult> answers = new List<DialogResult> { DialogResult.No, DialogResult.Yes };
 			bool closing = false;
 			bool openAfterNo = false;
@@ -230,6 +231,7 @@ public class MainFormTests
 			Assert.Empty(answers);
 			Assert.True(openAfterNo);
 			Assert.True(form.IsDisposed);
+			Assert.False(File.Exists(Path.Combine(folder, msi)));
 		}
 		finally
 		{
